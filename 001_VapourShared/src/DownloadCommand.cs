@@ -106,8 +106,8 @@ namespace VapourShared
                             {
                                 // create file on disk, inside the target directory
                                 string targetDir = System.IO.Path.GetDirectoryName(this.m_path);
-                                string entryPath = System.IO.Path.GetFullPath(targetDir + "\\" + zr.Current.Name);
-                                string baseDir = System.IO.Path.GetFullPath(targetDir).TrimEnd('\\') + "\\";
+                                string entryPath = System.IO.Path.GetFullPath(targetDir + Path.DirectorySeparatorChar + zr.Current.Name);
+                                string baseDir = System.IO.Path.GetFullPath(targetDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                                 if (!entryPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                                 {
                                     throw new IOException("Archive entry lies outside the target directory.");

@@ -212,8 +212,8 @@ namespace VapourShared
 
         private string GetFolderName(string path)
         {
-            path = path.TrimEnd('\\');
-            path = path.Substring(path.LastIndexOf("\\") + 1, path.Length - path.LastIndexOf("\\") - 1);
+            path = path.TrimEnd(Path.DirectorySeparatorChar);
+            path = path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1, path.Length - path.LastIndexOf(Path.DirectorySeparatorChar) - 1);
             return path;
         }
 

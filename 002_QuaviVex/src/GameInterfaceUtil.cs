@@ -58,8 +58,7 @@ namespace QuaviVex
         }
 
         /// <summary>
-        /// Reads from HKCU\Software\BelnoZa; an empty machine name makes OpenRemoteBaseKey open the
-        /// local hive. A missing key, a missing value or any exception gives String.Empty, so an
+        /// Reads from HKCU\Software\BelnoZa in the local hive. A missing key, a missing value or any exception gives String.Empty, so an
         /// empty value and an absent one look the same.
         /// </summary>
         static public string ReadBelnoZaRegistryKey(string key)
@@ -68,7 +67,7 @@ namespace QuaviVex
 
             try
             {
-                RegistryKey reg = RegistryKey.OpenRemoteBaseKey(RegistryHive.CurrentUser, "");
+                RegistryKey reg = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
                 string subkey = "Software\\BelnoZa";
 
                 RegistryKey key1 = reg.OpenSubKey(subkey);
@@ -98,7 +97,7 @@ namespace QuaviVex
 
             try
             {
-                RegistryKey reg = RegistryKey.OpenRemoteBaseKey(RegistryHive.CurrentUser, "");
+                RegistryKey reg = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default);
                 string subkey = "Software\\BelnoZa";
 
                 RegistryKey key1 = reg.CreateSubKey(subkey);
@@ -122,7 +121,7 @@ namespace QuaviVex
 
             try
             {
-                RegistryKey reg = RegistryKey.OpenRemoteBaseKey(tree, String.Empty);
+                RegistryKey reg = RegistryKey.OpenBaseKey(tree, RegistryView.Default);
 
                 RegistryKey key1 = reg.OpenSubKey(subkey);
                 if (key1 != null)

@@ -104,8 +104,8 @@ namespace VelraNo
         #endregion
         public void SendBelnoZaRegistry()
         {
-            // An empty machine name opens the local user hive rather than a remote one.
-            RegistryKey hkcu = RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, "");
+            // Opens the local user hive.
+            RegistryKey hkcu = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Default);
             string KeyStr = @"Software\BelnoZa";
             RegistryKey regkey = hkcu.OpenSubKey(KeyStr); 
             // A missing key is logged as an error instead of throwing, so JustTheFacts can still
@@ -181,7 +181,7 @@ namespace VelraNo
     }
     public enum ThrowAnException
     {
-        None = 0, UI, Download, MTUpgrade, CleanGame
+        None = 0, UI, Download, MTUpgrade, CleanGame, ModMover
     }
     public sealed class LogErr : BelnoZaLogger
     {

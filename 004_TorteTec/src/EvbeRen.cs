@@ -46,22 +46,22 @@ namespace TorteTec
 
             if (string.IsNullOrEmpty(m_skinDir))
             {
-                m_skinDir = Application.StartupPath + @"\Skins\BelnoZa";
+                m_skinDir = System.IO.Path.Combine(Application.StartupPath, "Skins", "BelnoZa");
             }
 
             // A missing skin file makes the constructor throw, since each Bitmap is opened here.
-            m_imgBg = new Bitmap(m_skinDir + @"\ProgressBarBg.bmp");
+            m_imgBg = new Bitmap(System.IO.Path.Combine(m_skinDir, "ProgressBarBg.bmp"));
             // Frames 1 to 9 are zero-padded (Fg01 to Fg09), so they are loaded apart from 10 to
             // 20, giving 20 frames.
             for (int i = 1; i <= 9; ++i)
             {
-                m_lstImgFg.Add(new Bitmap(m_skinDir + @"\ProgressBarFg0" + i + ".bmp"));
+                m_lstImgFg.Add(new Bitmap(System.IO.Path.Combine(m_skinDir, "ProgressBarFg0" + i + ".bmp")));
             }
             for (int i = 10; i <= 19; ++i)
             {
-                m_lstImgFg.Add(new Bitmap(m_skinDir + @"\ProgressBarFg" + i + ".bmp"));
+                m_lstImgFg.Add(new Bitmap(System.IO.Path.Combine(m_skinDir, "ProgressBarFg" + i + ".bmp")));
             }
-            m_lstImgFg.Add(new Bitmap(m_skinDir + @"\ProgressBarFg20.bmp"));
+            m_lstImgFg.Add(new Bitmap(System.IO.Path.Combine(m_skinDir, "ProgressBarFg20.bmp")));
 
             m_hFrameTimer = new Timer();
             m_hFrameTimer.Tick += new EventHandler(m_hFrameTimer_Tick);

@@ -319,7 +319,63 @@ namespace Logic
             string dataDir = MTEnvironment.Settings.Instance.DataDirectory;
 
             doc.DocumentName = dataDir + "\\game.lst";
+            string[] lines = File.ReadAllLines(doc.DocumentName);
+            int next = 0;
+            doc.PrintPage += delegate(object sender, PrintPageEventArgs e)
+            {
+                using (System.Drawing.Font font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 10))
+                {
+                    float lineHeight = font.GetHeight(e.Graphics);
+                    for (float y = e.MarginBounds.Top; next < lines.Length && y + lineHeight <= e.MarginBounds.Bottom; y += lineHeight)
+                    {
+                        e.Graphics.DrawString(lines[next++], font, System.Drawing.Brushes.Black, e.MarginBounds.Left, y);
+                    }
+                }
+                e.HasMorePages = next < lines.Length;
+            };
             doc.Print();
+        }
+        /// <summary>
+        /// Moves every file of the game folder that game.lst does not name, and that no installed
+        /// mod records, into FileRelocationFolder (keeping its relative path).
+        /// </summary>
+        public override void CleanGameDir()
+        {
+            if (BelnoZaLogger.TossYourCookies == ThrowAnException.CleanGame)
+            {
+                LogErr.Instance.SendWarning("Throwing a debugging exception");
+                throw new ApplicationException("Clean game folder throwing a debugging exception");
+            }
+
+            // game.lst: one path a line, relative to the game folder; compared as Windows does.
+            List<string> keep = new List<string>();
+            foreach (string line in File.ReadAllLines(MTEnvironment.Settings.Instance.DataDirectory + "\\" + _setupGameDir))
+            {
+                keep.Add(line.Trim().Replace('\\', '/').ToLower());
+            }
+            // Installed mods' files, in their switched on (.big) and off (.mod) names.
+            foreach (Mods.InstalledNode installedMod in _modsControl.GetInstalledListAsArrayList())
+            {
+                foreach (string file in installedMod.Files)
+                {
+                    keep.Add(Path.GetFullPath(file).ToLower());
+                    keep.Add(Path.GetFullPath(file.Replace(BigExtension, ModExtension)).ToLower());
+                }
+            }
+
+            string root = Path.GetFullPath(GameDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+            {
+                string relative = file.Substring(root.Length);
+                if (keep.Contains(relative.Replace('\\', '/').ToLower()) || keep.Contains(file.ToLower()))
+                {
+                    continue;
+                }
+                string target = Path.Combine(Path.GetFullPath(FileRelocationFolder), relative);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Move(file, target);
+                LogMT.Instance.Send("Relocated " + relative, "CleanGameDir");
+            }
         }
         /// <summary>
         /// Restart download 

@@ -14,7 +14,9 @@ namespace Logic
 	public abstract class LogicStateBase
     {
         protected readonly string _settingsFile = "modtoaster.cfg";
-        readonly string _setupGameDir = "game.lst";
+        protected readonly string _setupGameDir = "game.lst";
+        // Where CleanGameDir moves the files that game.lst does not name, under the data folder.
+        readonly string _relocationDir = "relocated";
         int _retries = 5;
 
         protected Mods.InstalledNode _installedNode;
@@ -530,6 +532,14 @@ namespace Logic
         #endregion
 
         #region Accessors
+
+        public string FileRelocationFolder
+        {
+            get
+            {
+                return Settings.Instance.DataDirectory + "\\" + _relocationDir;
+            }
+        }
 
         protected string GetIndexFile
         {

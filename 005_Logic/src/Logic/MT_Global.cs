@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Ini;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Logic

@@ -36,7 +36,7 @@ namespace MTEnvironment
                 throw new ArgumentNullException("source");
             if (destination == null)
                 throw new ArgumentNullException("destination");
-            if ((int) (options & ~(CopyFileOptions.FailIfDestinationExists | CopyFileOptions.RestartIfModified | CopyFileOptions.AllowDecryptedDestination)) != 0)
+            if ((int) (options & ~(CopyFileOptions.FailIfDestinationExists | CopyFileOptions.Restartable | CopyFileOptions.AllowDecryptedDestination)) != 0)
                 throw new ArgumentOutOfRangeException("options");
 
             // Demand the necessary permission.

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using VelraNo;
 using MTEnvironment;
-using MTMods.Logic;
+using Logic;
 namespace MTMods
 {
     public static class MT25
