@@ -35,7 +35,7 @@ namespace Tests
         {
             if (updated) return;
             IndexFileHandler index = new IndexFileHandler(ModsFolder + "cncgenerals.mi", true);
-            foreach (string name in new[] { "alpha", "beta", "delta", "gamma", "mover", "server", "resumed", "big" })
+            foreach (string name in new[] { "alpha", "beta", "delta", "gamma", "mover", "play", "server", "resumed", "big" })
             {
                 index.Add(new IndexNode(name + " mod", name + ".zip", "http://mods.example/" + name));
             }

@@ -96,15 +96,15 @@ namespace Tests
         [Fact]
         public void PlayRunsTheGameWithTheModSwitchedOnAndOffAgainAfter()
         {
-            Env.ImportMod("alpha mod", "alpha.big", "archive");
+            Env.ImportMod("play mod", "play.big", "archive");
             File.Copy(Path.Combine(TestSupport.Stubs, "generals.exe"), Env.Game + "generals.exe", true);
             File.Delete(Env.Game + "generals.log");
-            Env.State.Play("alpha mod");
+            Env.State.Play("play mod");
             string[] log = File.ReadAllLines(Env.Game + "generals.log");
             Assert.Equal("started", log[0]);
-            Assert.Contains("alpha.big", log);
-            Assert.True(File.Exists(Env.Game + "alpha.mod"));
-            Assert.False(File.Exists(Env.Game + "alpha.big"));
+            Assert.Contains("play.big", log);
+            Assert.True(File.Exists(Env.Game + "play.mod"));
+            Assert.False(File.Exists(Env.Game + "play.big"));
         }
 
         [Fact]

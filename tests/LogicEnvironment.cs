@@ -50,7 +50,7 @@ namespace Tests
             game.SetValue("UserDataLeafName", leaf);
 
             IndexFileHandler index = new IndexFileHandler(Data + "/cncgenerals.mi", true);
-            foreach (string name in new[] { "alpha", "beta", "delta", "gamma", "mover" })
+            foreach (string name in new[] { "alpha", "beta", "delta", "gamma", "mover", "play" })
             {
                 index.Add(new IndexNode(name + " mod", name + ".zip", "http://mods.example/" + name));
             }

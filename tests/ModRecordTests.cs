@@ -54,23 +54,23 @@ namespace Tests
             string again = Path.Combine(TestSupport.NewFolder("zip"), "alpha.zip");
             TestSupport.MakeZip(again, "alpha.big", "archive");
             Env.State.Import(again, "alpha mod");
-            Env.State.Import(again, "gamma mod");
+            Env.State.Import(again, "epsilon mod");
             Env.State.OnModInstalled -= conflict;
             Assert.Equal(new[] { MTEnvironment.ModInstalleEnum.ModExists, MTEnvironment.ModInstalleEnum.FileExists },
                 conflicts.ConvertAll(e => e.ModInstalleEnum).ToArray());
-            Assert.False(Env.State.IsModExist("gamma mod"));
+            Assert.False(Env.State.IsModExist("epsilon mod"));
         }
 
         [Fact]
         public void ZipWithAnEntryOutsideTheGameFolderIsRefused()
         {
-            string zip = Path.Combine(TestSupport.NewFolder("zip"), "delta.zip");
+            string zip = Path.Combine(TestSupport.NewFolder("zip"), "zeta.zip");
             TestSupport.MakeZip(zip, "../escaped.big", "archive");
             Env.Errors.Clear();
-            Env.State.Import(zip, "delta mod");
+            Env.State.Import(zip, "zeta mod");
             Assert.Contains(Env.Errors, e => e.Contains("Zip corrupted!"));
             Assert.False(File.Exists(Path.Combine(Env.Root, "escaped.big")));
-            Assert.False(Env.State.IsModExist("delta mod"));
+            Assert.False(Env.State.IsModExist("zeta mod"));
         }
 
         [Fact]
