@@ -58,7 +58,8 @@ namespace QuaviVex
         }
 
         /// <summary>
-        /// Reads from HKCU\Software\BelnoZa in the local hive. A missing key, a missing value or any exception gives String.Empty, so an
+        /// Reads from HKCU\Software\BelnoZa in the local hive. A missing key, a missing value or any
+        /// exception gives String.Empty, so an
         /// empty value and an absent one look the same.
         /// </summary>
         static public string ReadBelnoZaRegistryKey(string key)
