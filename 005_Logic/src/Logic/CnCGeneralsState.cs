@@ -364,6 +364,7 @@ namespace Logic
             }
 
             string root = Path.GetFullPath(GameDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string relocation = Path.GetFullPath(FileRelocationFolder);
             foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(root.Length);
@@ -371,7 +372,7 @@ namespace Logic
                 {
                     continue;
                 }
-                string target = Path.Combine(Path.GetFullPath(FileRelocationFolder), relative);
+                string target = Path.Combine(relocation, relative);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Move(file, target);
                 LogMT.Instance.Send("Relocated " + relative, "CleanGameDir");

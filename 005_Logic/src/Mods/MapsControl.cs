@@ -28,8 +28,7 @@ namespace Mods
 
 		public InstalledMapNode GetInstalledMap(string mapName)
 		{
-			InstalledNode node = _installedHandler.GetInstalledMod(mapName);
-			return node == null ? null : new InstalledMapNode(node.Name, new ArrayList(node.Files));
+			return ToMapNode(_installedHandler.GetInstalledMod(mapName));
 		}
 
 		public string[] GetInstalledList()
@@ -42,9 +41,17 @@ namespace Mods
 			ArrayList maps = new ArrayList();
 			foreach (InstalledNode node in _installedHandler.InstalledModListAsArrayList)
 			{
-				maps.Add(new InstalledMapNode(node.Name, new ArrayList(node.Files)));
+				maps.Add(ToMapNode(node));
 			}
 			return maps;
+		}
+
+		/// <summary>
+		/// The handler reads its records back as InstalledNode; callers take maps.
+		/// </summary>
+		private static InstalledMapNode ToMapNode(InstalledNode node)
+		{
+			return node == null ? null : new InstalledMapNode(node.Name, new ArrayList(node.Files));
 		}
 
 		public string[] GetNotInstalledList()
