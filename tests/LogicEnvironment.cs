@@ -48,6 +48,9 @@ namespace Tests
             RegistryKey game = Registry.LocalMachine.CreateSubKey(GameKey);
             game.SetValue("InstallPath", Game);
             game.SetValue("UserDataLeafName", leaf);
+            // Mono writes registry values to its store only on a flush; the child process of RunAsProgram reads that store.
+            mods.Flush();
+            game.Flush();
 
             IndexFileHandler index = new IndexFileHandler(Data + "/cncgenerals.mi", true);
             foreach (string name in new[] { "alpha", "beta", "delta", "gamma", "mover", "play" })
