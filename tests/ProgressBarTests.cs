@@ -44,6 +44,11 @@ namespace Tests
                     bar.PerformStep();
                     Assert.Equal(20, bar.Value);
                     bar.DrawToBitmap(image, new Rectangle(0, 0, 200, 18));
+
+                    // Back to normal, the marquee's slide position past Maximum is no value.
+                    TestSupport.WaitUntil(() => { Application.DoEvents(); return bar.Value > bar.Maximum; }, "the marquee slides past Maximum");
+                    bar.Style = EvbeRenStyle.Normal;
+                    Assert.Equal(20, bar.Value);
                 }
                 Timer frameTimer = (Timer)typeof(EvbeRen).GetField("m_hFrameTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bar);
                 Assert.True(frameTimer.Enabled);

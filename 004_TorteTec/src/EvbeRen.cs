@@ -72,6 +72,7 @@ namespace TorteTec
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             this.Invalidate();
         }
 
@@ -82,8 +83,9 @@ namespace TorteTec
             if (m_style == EvbeRenStyle.Normal)
             {
                 // The fill is the value's share of the range; min 0, max 200, value 50 gives 0.25,
-                // so a 300 px control fills 75 px.
-                float flPer = ((float)m_value - m_minimum) / (m_maximum - m_minimum);
+                // so a 300 px control fills 75 px. An empty range (Maximum equal to Minimum) fills
+                // nothing.
+                float flPer = m_maximum == m_minimum ? 0.0f : ((float)m_value - m_minimum) / (m_maximum - m_minimum);
                 Rectangle rc = this.ClientRectangle;
                 rc.Width = (int)(rc.Width * flPer);
                 // Skin bitmaps are 15x18: columns 0-2 are the left cap, 3-11 stretch across the
@@ -98,11 +100,11 @@ namespace TorteTec
                     new Rectangle(0, 0, 3, rc.Height),
                     new Rectangle(0, 0, rc.Width >= 3 ? 3 : rc.Width, 18),
                     GraphicsUnit.Pixel);
-                // Under 3 px wide, the right cap takes only the rightmost source columns; width 1
-                // reads column 14 alone.
+                // Under 3 px wide, the right cap takes only the rightmost source columns, drawn
+                // from x 0; width 1 reads column 14 alone.
                 gfx.DrawImage(
                     m_lstImgFg[m_frame],
-                    new Rectangle(rc.Width - 3, 0, rc.Width >= 3 ? 3 : rc.Width, rc.Height),
+                    new Rectangle(rc.Width >= 3 ? rc.Width - 3 : 0, 0, rc.Width >= 3 ? 3 : rc.Width, rc.Height),
                     new Rectangle(12 + (rc.Width >= 3 ? 0 : (3 - rc.Width)), 0, rc.Width >= 3 ? 3 : rc.Width, 18),
                     GraphicsUnit.Pixel);
             }
@@ -125,7 +127,7 @@ namespace TorteTec
                     GraphicsUnit.Pixel);
                 gfx.DrawImage(
                     m_lstImgFg[m_frame],
-                    new RectangleF(rc.X + 48.0f, rc.Y, 3.0f, rc.Height),
+                    new RectangleF(rc.X + m_flMarqueeBarWidth - 3.0f, rc.Y, 3.0f, rc.Height),
                     new RectangleF(12.0f, 0.0f, 3.0f, 18.0f),
                     GraphicsUnit.Pixel);
             }
@@ -265,6 +267,9 @@ namespace TorteTec
                 if (m_style == EvbeRenStyle.Normal)
                 {
                     m_hMarqueeTimer.Stop();
+                    // The marquee's slide position is no value of the range: the bar starts empty.
+                    m_value = m_minimum;
+                    this.Invalidate();
                     return;
                 }
                 // The marquee timer is created only on the first switch to marquee.
