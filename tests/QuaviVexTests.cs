@@ -75,6 +75,12 @@ namespace Tests
             Assert.False(File.Exists("downloadmanifest"));
             Assert.Equal("Name One", converted.GetRecordInfo("k1").Name);
             Assert.Equal("Unknown", new DownloadManifest().GetRecordInfo("k2").Name);
+
+            // An unreadable manifest is kept aside before the next save replaces it.
+            string damaged = File.ReadAllText("downloadmanifest.xml").Substring(0, 100);
+            File.WriteAllText("downloadmanifest.xml", damaged);
+            new DownloadManifest().UpdateRecord("c", Info("c", "third"));
+            Assert.Equal(damaged, File.ReadAllText("downloadmanifest.xml.bak"));
         }
 #pragma warning restore 618
 

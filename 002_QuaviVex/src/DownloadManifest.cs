@@ -13,6 +13,9 @@ namespace QuaviVex
 	
 		private const string legacyDownloadManifestFilename = "downloadmanifest";
 		private const string downloadManifestFilename = "downloadmanifest.xml";
+		private const string unreadableDownloadManifestFilename = "downloadmanifest.xml.bak";
+		private static readonly XmlSerializer serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(ContentInfo)});
+		private static readonly object instanceLock = new object();
 
 		private static DownloadManifest instance = null;
 
@@ -32,10 +35,12 @@ namespace QuaviVex
 		}
 
 		public static DownloadManifest GetInstance() {
-			if (instance == null) {
-				instance = new DownloadManifest();
+			lock (instanceLock) {
+				if (instance == null) {
+					instance = new DownloadManifest();
+				}
+				return instance;
 			}
-			return instance;
 		}
 		
 		// remove the record corresponding to specified key in the download manifest
@@ -114,11 +119,15 @@ namespace QuaviVex
 					ContentInfo info = new ContentInfo();
 					// Legacy lines read key,author,version,website[,name]; "k,a,1.0,site" gives
 					// Name "Unknown". Commas after the fourth stay in the name. A line with fewer
-					// than three commas throws, ending the read with earlier lines kept.
+					// than three commas, such as a blank one, is skipped.
 					int index1 = line.IndexOf(",");
 					int index2 = line.IndexOf(",", index1 + 1);
 					int index3 = line.IndexOf(",", index2 + 1);
 					int index4 = line.IndexOf(",", index3 + 1);
+					if (index2 == -1 || index3 == -1)
+					{
+						continue;
+					}
 					
 					info.Key = line.Substring(0, index1);
 					info.Author = line.Substring(index1+1, index2-index1-1);
@@ -164,10 +173,14 @@ namespace QuaviVex
 					TextReader reader = new StreamReader(downloadManifestFilename);
 					try 
 					{
-						XmlSerializer serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(ContentInfo)});
 						records = (ArrayList)serializer.Deserialize(reader);
 					}
-					catch (System.Exception) {}
+					catch (System.Exception)
+					{
+						// An unreadable manifest is kept aside, so the next save does not lose its
+						// records.
+						File.Copy(downloadManifestFilename, unreadableDownloadManifestFilename, true);
+					}
 					finally 
 					{
 						if(reader != null) 
@@ -186,10 +199,10 @@ namespace QuaviVex
 			{
 				try 
 				{
-					XmlSerializer serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(ContentInfo)});
-					TextWriter writer = new StreamWriter(downloadManifestFilename);
-					serializer.Serialize(writer, records);
-					writer.Close();     
+					using (TextWriter writer = new StreamWriter(downloadManifestFilename))
+					{
+						serializer.Serialize(writer, records);
+					}
 				}
 				catch(System.Exception) {}
 			}

@@ -80,7 +80,9 @@ namespace QuaviVex
                     {
                         tmpStr = tmpObj.ToString();
                     }
+                    key1.Close();
                 }
+                reg.Close();
             }
             catch (Exception)
             {
@@ -103,6 +105,8 @@ namespace QuaviVex
 
                 RegistryKey key1 = reg.CreateSubKey(subkey);
                 key1.SetValue(key, newVal);
+                key1.Close();
+                reg.Close();
                 ret = true;
             }
             catch (Exception)
@@ -132,7 +136,9 @@ namespace QuaviVex
                     {
                         tmpStr = tmpObj.ToString();
                     }
+                    key1.Close();
                 }
+                reg.Close();
             }
             catch (Exception)
             {
@@ -182,6 +188,8 @@ namespace QuaviVex
                 // Blocks until the launched process ends.
                 proc.WaitForExit();
             }
+            // Frees this handle only; a launched program goes on running.
+            proc.Close();
         }
         #endregion
     }

@@ -57,23 +57,22 @@ namespace QuaviVex
             string outputFile = @"stats/" + GetGameKey() + ".html";
             try
             {
-                StreamReader instream = new StreamReader(GetTemplateFile());
-                StreamWriter outstream = new StreamWriter(outputFile);
-
-                string aLine;
-                while ((aLine = instream.ReadLine()) != null)
+                using (StreamReader instream = new StreamReader(GetTemplateFile()))
+                using (StreamWriter outstream = new StreamWriter(outputFile))
                 {
-                    foreach (string key in m_myStats.Keys)
+                    string aLine;
+                    while ((aLine = instream.ReadLine()) != null)
                     {
-                        // Each key is replaced literally on every line. Hashtable order is
-                        // unspecified, so a value that contains another key may or may not be
-                        // substituted again. A null value throws, and the catch below swallows it.
-                        aLine = aLine.Replace(key, m_myStats[key].ToString());
+                        foreach (string key in m_myStats.Keys)
+                        {
+                            // Each key is replaced literally on every line. Hashtable order is
+                            // unspecified, so a value that contains another key may or may not be
+                            // substituted again. A null value throws, and the catch below swallows it.
+                            aLine = aLine.Replace(key, m_myStats[key].ToString());
+                        }
+                        outstream.WriteLine(aLine);
                     }
-                    outstream.WriteLine(aLine);
                 }
-                instream.Close();
-                outstream.Close();
             }
             catch (System.Exception)
             {

@@ -13,6 +13,8 @@ namespace QuaviVex
 	{
 		private const string kLaunchManifestFilename = "launchmanifest.xml";
 		private static LaunchManifest s_instance;
+		private static readonly object s_instanceLock = new object();
+		private static readonly XmlSerializer s_serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(LaunchInfo)});
 
 		private object       m_thisLock = new object();
 		private ArrayList    m_records  = new ArrayList();
@@ -29,12 +31,15 @@ namespace QuaviVex
 		{
 			get
 			{
-				if (s_instance == null)
+				lock (s_instanceLock)
 				{
-					s_instance = new LaunchManifest();
-				}
+					if (s_instance == null)
+					{
+						s_instance = new LaunchManifest();
+					}
 
-				return s_instance;
+					return s_instance;
+				}
 			}
 		}
 
@@ -88,10 +93,10 @@ namespace QuaviVex
 				{
 					try 
 					{
-						XmlSerializer serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(LaunchInfo)});
-						TextWriter writer = new StreamWriter(kLaunchManifestFilename);
-						serializer.Serialize(writer, list);
-						writer.Close();     
+						using (TextWriter writer = new StreamWriter(kLaunchManifestFilename))
+						{
+							s_serializer.Serialize(writer, list);
+						}
 						fResult = true;
 					}
 					catch(System.Exception) {}
@@ -112,10 +117,9 @@ namespace QuaviVex
 					StreamReader reader = new StreamReader(kLaunchManifestFilename);
 					try 
 					{
-						XmlSerializer serializer = new XmlSerializer(typeof(ArrayList), new Type[]{typeof(LaunchInfo)});
 						// Records are replaced only when deserializing succeeds; otherwise, or
 						// when the file is absent, the previous list stays.
-						m_records = (ArrayList) serializer.Deserialize(reader);
+						m_records = (ArrayList) s_serializer.Deserialize(reader);
 					}
 					catch (System.Exception) {}
 					finally 
