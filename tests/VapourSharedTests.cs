@@ -51,7 +51,7 @@ namespace Tests
             Console.SetOut(printed);
             try { diff.Root.Print(); } finally { Console.SetOut(console); }
             Assert.Contains("new.txt", printed.ToString());
-            Assert.Contains("sub\\\\b.txt", printed.ToString());
+            Assert.Contains("sub\\b.txt", printed.ToString());
         }
 
         private static string[] Names(FileList files)

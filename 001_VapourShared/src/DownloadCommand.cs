@@ -36,7 +36,7 @@ namespace VapourShared
         public bool DownloadFile(Update u, UpdateOrder uo)
         {
             WebRequest request;
-            WebResponse response;
+            WebResponse response = null;
             Stream readStream = null;
             FileStream writeStream = null;
             string tempFileName = string.Empty;
@@ -163,6 +163,11 @@ namespace VapourShared
                 if (writeStream != null)
                 {
                     writeStream.Close();
+                }
+
+                if (response != null)
+                {
+                    response.Close();
                 }
             }
 

@@ -109,7 +109,8 @@ namespace VapourShared
 		{
 			foreach (FileData fd in this.Files)
 			{
-				System.Console.WriteLine(this.Path + "\\" + fd.Name);
+				// Path is empty at the root and ends in a separator below it.
+				System.Console.WriteLine(this.Path + fd.Name);
 			}
 
 			foreach (FileContainer child in this.Containers)

@@ -56,13 +56,14 @@ namespace VapourShared
 
         public static RegistryKey GetKey(string Key)
         {
-            if (Registry.LocalMachine.OpenSubKey("Software\\BitSync\\" + Key) == null)
+            RegistryKey existingKey = Registry.LocalMachine.OpenSubKey("Software\\BitSync\\" + Key);
+            if (existingKey == null)
             {
                 return Registry.LocalMachine.CreateSubKey("Software\\BitSync\\" + Key);
             }
             else
             {
-                return Registry.LocalMachine.OpenSubKey("Software\\BitSync\\" + Key);
+                return existingKey;
             }
         }
     }

@@ -111,9 +111,13 @@ namespace VelraNo
             // A missing key is logged as an error instead of throwing, so JustTheFacts can still
             // finish.
             if (regkey != null) 
+            {
                 SendRegistry(regkey);
+                regkey.Close();
+            }
             else
                 Send(CodeSiteMsgType.Error, "Registry Key: " + KeyStr + " is missing");
+            hkcu.Close();
         }
 
         /// <summary>
