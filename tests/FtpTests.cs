@@ -128,6 +128,26 @@ namespace Tests
         }
 
         [Fact]
+        public void FtpFileSystemIsNotLoggedInAfterAFailedLoginAndSavesSlashPathsInTheTarget()
+        {
+            CheckForUpdatesOnce();
+            RFS.RemoteFtpFileSystem refused = new RFS.RemoteFtpFileSystem(Settings.Instance.RemoteDirectory, Env.FtpUser, "wrong", 1);
+            System.Threading.ManualResetEvent failed = new System.Threading.ManualResetEvent(false);
+            refused.NotifyErrorEvent += delegate { failed.Set(); };
+            refused.Init();
+            Assert.True(failed.WaitOne(TimeSpan.FromSeconds(30)), "the failed login is reported");
+            Assert.False(refused.IsLoggedIn);
+
+            string target = TestSupport.NewFolder("slash");
+            RFS.RemoteFtpFileSystem ftp = new RFS.RemoteFtpFileSystem(Settings.Instance.RemoteDirectory, Env.FtpUser, Env.FtpPassword, 1);
+            System.Threading.ManualResetEvent idle = new System.Threading.ManualResetEvent(false);
+            ftp.OnProgressEnd += delegate(object sender, ProgressEndEventArgs e) { if (e.ProgressEndEnum == ProgressEndEnum.Idle) idle.Set(); };
+            ftp.CopyFromRFS("Maps/plains.zip", target, false);
+            Assert.True(idle.WaitOne(TimeSpan.FromSeconds(30)), "the download ends");
+            Assert.True(File.Exists(Path.Combine(target, "plains.zip")));
+        }
+
+        [Fact]
         public void AbortDownloadStopsADownload()
         {
             CheckForUpdatesOnce();

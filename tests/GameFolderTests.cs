@@ -66,6 +66,25 @@ namespace Tests
             }
         }
 
+        /// <summary>The state as a game's own state class sees it, for its folder helper.</summary>
+        private class FolderState : CnCGeneralsState
+        {
+            public void Delete(string folder) { DeleteDirectory(folder); }
+        }
+
+        [Fact]
+        public void NestedFoldersAreDeletedWithoutAnError()
+        {
+            string folder = TestSupport.NewFolder("nested");
+            Directory.CreateDirectory(Path.Combine(folder, "a", "b"));
+            FolderState state = new FolderState();
+            List<string> errors = new List<string>();
+            state.ErrorEvent += delegate(object sender, LogicErrorEventArgs e) { errors.Add(e.ErrorMessage); };
+            state.Delete(folder);
+            Assert.Empty(errors);
+            Assert.False(Directory.Exists(folder));
+        }
+
         [Fact]
         public void FileListIsShownInNotepadAndFetchedFromAUrl()
         {

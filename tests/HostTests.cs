@@ -62,6 +62,35 @@ namespace Tests
             cancelled.ProgressChanged += delegate { cancelled.CancelAsync(); };
             Assert.True(RunMover(cancelled, new List<string>()).Cancelled);
             Assert.False(File.Exists(Path.Combine(cancelledTarget, "gamma mod", "gamma.mod")));
+
+            // A mod that cannot be prepared (a file where its folder goes) ends the move in error.
+            string blocked = TestSupport.NewFolder("blocked");
+            File.WriteAllText(Path.Combine(blocked, "gamma mod"), "not a folder");
+            List<string> none = new List<string>();
+            Assert.IsAssignableFrom<IOException>(RunMover(Env.State.GetModMover(blocked), none).Error);
+            Assert.Empty(none);
+        }
+
+        [Fact]
+        public void StateControlKeepsItsStateForGamesWithoutOneAndThrowsWithoutSettings()
+        {
+            LogicStateControl control = LogicStateControl.Instance;
+            control.CurrentLogicState = GamesEnum.UnrealTournament;
+            Assert.Same(Env.State, control.State);
+            Assert.Equal(GamesEnum.CnCGenerals, control.CurrentLogicState);
+
+            FieldInfo instance = typeof(LogicStateControl).GetField("logicStateControl", BindingFlags.NonPublic | BindingFlags.Static);
+            File.Move(Env.Install + "modtoaster.cfg", Env.Install + "away.cfg");
+            instance.SetValue(null, null);
+            try
+            {
+                Assert.Contains("does not exist", Assert.Throws<Exception>(() => LogicStateControl.Instance).Message);
+            }
+            finally
+            {
+                File.Move(Env.Install + "away.cfg", Env.Install + "modtoaster.cfg");
+                instance.SetValue(null, control);
+            }
         }
 
         [Fact]

@@ -52,13 +52,16 @@ namespace Tests
             ModInstalledEvent conflict = conflicts.Add;
             Env.State.OnModInstalled += conflict;
             string again = Path.Combine(TestSupport.NewFolder("zip"), "alpha.zip");
-            TestSupport.MakeZip(again, "alpha.big", "archive");
+            TestSupport.MakeZip(again, "alpha.big", "archive", "alpha.jpg", Banner());
             Env.State.Import(again, "alpha mod");
             Env.State.Import(again, "epsilon mod");
             Env.State.OnModInstalled -= conflict;
             Assert.Equal(new[] { MTEnvironment.ModInstalleEnum.ModExists, MTEnvironment.ModInstalleEnum.FileExists },
                 conflicts.ConvertAll(e => e.ModInstalleEnum).ToArray());
             Assert.False(Env.State.IsModExist("epsilon mod"));
+            // The refused imports leave the installed mod's archive and banner in place.
+            Assert.True(File.Exists(Env.Game + "alpha.mod"));
+            Assert.True(File.Exists(Env.Data + "/Banners/alpha.jpg"));
         }
 
         [Fact]
@@ -78,6 +81,8 @@ namespace Tests
         {
             Env.ImportMod("beta mod", "beta.big", "beta archive", "beta.txt", "notes");
             string target = TestSupport.NewFolder("export");
+            // An older, larger file of that name is replaced whole.
+            File.WriteAllBytes(Path.Combine(target, "beta mod.zip"), new byte[200000]);
             Env.RunToEnd(() => Env.State.Export("beta mod", target));
             List<string> entries = new List<string>();
             using (ZipFile zip = new ZipFile(Path.Combine(target, "beta mod.zip")))
@@ -85,6 +90,8 @@ namespace Tests
                 foreach (ZipEntry entry in zip) entries.Add(entry.Name);
             }
             Assert.Equal(new[] { "beta.big", "beta.txt" }, entries.ToArray());
+            Assert.Equal(12, new RFS.RemoteZipFileSystem(Path.Combine(target, "beta mod.zip")).GetFileSize("beta.big"));
+            File.Open(Path.Combine(target, "beta mod.zip"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             TestSupport.WaitUntil(() => File.Exists(Env.Game + "beta.mod"), "the export switches the mod off again");
 
             Env.State.RemoveMod("beta mod");

@@ -55,19 +55,22 @@ namespace Logic
         }
         public override void GetGameConfig(string url)
         {
+            HttpWebResponse response = null;
+            Stream stream = null;
+            FileStream outStream = null;
             try
             {
                 // game.lst is written to the current working directory, which is not necessarily
-                // the game folder. Every failure is silently ignored, including one that leaves a
-                // partial file.
+                // the game folder. A failure, including one that leaves a partial file, is
+                // reported through the error event.
                 string gameDir = Directory.GetCurrentDirectory();
                 //  Retrive game configuration from webserver
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream stream = response.GetResponseStream();
+                response = (HttpWebResponse)request.GetResponse();
+                stream = response.GetResponseStream();
 
 
-                FileStream outStream = new FileStream(gameDir + "\\game.lst", FileMode.Create, FileAccess.Write);
+                outStream = new FileStream(gameDir + "\\game.lst", FileMode.Create, FileAccess.Write);
                 byte[] byteBuffer = new byte[8192];
                 int size = 0;
                 StringBuilder sb = new StringBuilder();
@@ -81,8 +84,15 @@ namespace Logic
                 } while (size > 0);
                 outStream.Close();
             }
-            catch
+            catch (Exception e)
             {
+                ErrorEventHandler(this, new RFSErrorArgs("Failed to get the game configuration: " + e.Message, url));
+            }
+            finally
+            {
+                if (outStream != null) outStream.Close();
+                if (stream != null) stream.Close();
+                if (response != null) response.Close();
             }
         }
         public override MTEnvironment.GamesEnum Game
@@ -497,6 +507,8 @@ namespace Logic
             }
 
             ArrayList installedModFiles = new ArrayList();
+            // Files the import replaces; they are deleted only once no conflict stops it.
+            ArrayList replacedFiles = new ArrayList();
 
             foreach (string fileFromCHM in fileArray)
             {
@@ -508,12 +520,10 @@ namespace Logic
                     if (fileName.ToLower().EndsWith(BigExtension))
                     {
                         // A leftover switched-off copy (.mod) of the same archive is removed
-                        // first. Its attribute is reset to Archive so a read-only flag does not
-                        // make the delete fail.
+                        // before the copy.
                         if (File.Exists(GameDir + fileName.Replace(BigExtension, ModExtension)))
                         {
-                            File.SetAttributes(GameDir + fileName.Replace(BigExtension, ModExtension), FileAttributes.Archive);
-                            File.Delete(GameDir + fileName.Replace(BigExtension, ModExtension));
+                            replacedFiles.Add(GameDir + fileName.Replace(BigExtension, ModExtension));
                         }
                         installedModFiles.Add(GameDir + "\\" + fileName);
                     }
@@ -528,7 +538,7 @@ namespace Logic
                         {
                             // An existing banner with the same name is deleted so the imported one
                             // replaces it.
-                            File.Delete(MTEnvironment.Settings.Instance.DataDirectory + @"\Banners\" + fileName);
+                            replacedFiles.Add(MTEnvironment.Settings.Instance.DataDirectory + @"\Banners\" + fileName);
                             installedModFiles.Add(MTEnvironment.Settings.Instance.DataDirectory + @"\Banners\" + fileName);
                         }
                         else installedModFiles.Add(GameDir + "\\" + fileName);    
@@ -540,7 +550,8 @@ namespace Logic
             _taskList.Resume = false;
             
             // The mod-name conflict is checked before the file conflict, so a mod that hits both
-            // reports ModExists. Either conflict stops the import before any file is copied.
+            // reports ModExists. Either conflict stops the import before any file is deleted or
+            // copied.
             if (_modsControl.modConflictExists(_installedNode))
             {
                 FireModInstalledEvent(new ModInstalledEventArgs(MTEnvironment.ModInstalleEnum.ModExists, zipFilePath, _installedNode.Name, _installedNode.Files));
@@ -550,6 +561,17 @@ namespace Logic
             {
                 FireModInstalledEvent(new ModInstalledEventArgs(MTEnvironment.ModInstalleEnum.FileExists, zipFilePath, _installedNode.Name, _installedNode.Files));
                 return;
+            }
+
+            foreach (string replacedFile in replacedFiles)
+            {
+                // The attribute is reset to Archive so a read-only flag does not make the delete
+                // fail.
+                if (File.Exists(replacedFile))
+                {
+                    File.SetAttributes(replacedFile, FileAttributes.Archive);
+                    File.Delete(replacedFile);
+                }
             }
 
             CopyFromZip(zipFilePath);        
@@ -1101,7 +1123,8 @@ namespace Logic
                 }
                 catch
                 {
-                    return 0;
+                    // A file that cannot be prepared ends the move with that error, before any copy.
+                    throw;
                 }
                 return filesTotalSize;
             }

@@ -246,7 +246,7 @@ namespace Logic
         public void SelectMod(string modName)
         {
             modName = modName.Replace(":", "");
-            FileStream fs;
+            FileStream fs = null;
 
             if (modName.ToLower() == "c&c zero hour")
             {
@@ -259,6 +259,7 @@ namespace Logic
                 }
                 catch
                 {
+                    if (fs != null) fs.Close();
                     //show no banner found image
                     FireImageEvent(new LogicImageEventArgs(null, true));
                 }
@@ -288,6 +289,7 @@ namespace Logic
                     }
                     catch
                     {
+                        if (fs != null) fs.Close();
                         break;
                     }
                     return;
@@ -309,6 +311,7 @@ namespace Logic
             }
             catch
             {
+                if (fs != null) fs.Close();
                 FireImageEvent(new LogicImageEventArgs(null, true));
             }
         }
@@ -590,7 +593,8 @@ namespace Logic
                 }
                 try
                 {
-                    Directory.Delete(dir, true);
+                    // The recursive call above may already have removed it.
+                    if (Directory.Exists(dir)) Directory.Delete(dir, true);
                 }
                 catch
                 {
@@ -824,13 +828,13 @@ namespace Logic
             {
                 _rfs.LastFile = true;
             }
-            if( OnLogicProgressBegin != null )
-            {
-                OnLogicProgressBegin.Invoke( this, new LogicProgressEventArgs( _taskList.ProgressType, "", true ) );
-            }
             else
             {
                 _rfs.LastFile = false;
+            }
+            if( OnLogicProgressBegin != null )
+            {
+                OnLogicProgressBegin.Invoke( this, new LogicProgressEventArgs( _taskList.ProgressType, "", true ) );
             }
             _rfs.CopyToRFS( zipFilePath );
         }
@@ -853,7 +857,7 @@ namespace Logic
                 _rfs.OnProgressBegin -= new ProgressBeginEvent( ProgressBeginEventHandler );
                 _rfs.OnProgressCreation -= new ProgressCreationEvent( ProgressCreationEventHandler );
                 _rfs.OnProgressEnd -= new ProgressEndEvent( ProgressEndEventHandler );
-                _rfs.OnProgressEnd -= new ProgressEndEvent( DownloadEndEventHandler );
+                _rfs.OnProgressEnd -= new ProgressEndEvent( DownloadMapEndEventHandler );
 
                 if ( e.Success == true )
                 {

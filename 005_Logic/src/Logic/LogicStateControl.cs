@@ -35,7 +35,8 @@ namespace Logic
 		{
 			// OBS: if more games add cases!
 			get{return this.currentState.Game;}
-			// Any value without a case leaves the current state unchanged.
+			// Any value without a case, or without a state created for it, leaves the current
+			// state unchanged.
 			set{
 				switch ( value )
 				{
@@ -43,10 +44,10 @@ namespace Logic
 						currentState = logicStateCnCGenerals;
 						break;
 					case GamesEnum.UnrealTournament:
-						currentState = logicStateUnrealTournament;
+						currentState = logicStateUnrealTournament ?? currentState;
 						break;
 					case GamesEnum.Battlefield:
-						currentState = logicStateBattlefield;
+						currentState = logicStateBattlefield ?? currentState;
 						break;						
 				}
 			}
@@ -62,8 +63,8 @@ namespace Logic
 		#region Constructors (1) 
 
 		/// <summary>
-		/// If loading the settings fails, the constructor returns early and leaves currentState
-		/// null, so reading State or CurrentLogicState afterwards fails.
+		/// If loading the settings fails, the constructor throws that error, so Instance throws it
+		/// and tries again on the next access.
 		/// </summary>
 		private LogicStateControl()
 		{
@@ -74,7 +75,7 @@ namespace Logic
 			}
 			catch (Exception)
 			{
-				return;
+				throw;
 			}
 
 			logicStateCnCGenerals = new CnCGeneralsState();

@@ -25,7 +25,8 @@ namespace Logic
             // change.
             _dataFile = registryKey.GetValue("SharedData") + "\\system.dat";
             _guid = (string)registryKey.GetValue("comInterface");
-            if (_guid == "")
+            registryKey.Close();
+            if (string.IsNullOrEmpty(_guid))
             {
                 throw new Exception("ModToaster installation is corrupt, please reinstall");
             }

@@ -26,7 +26,9 @@ namespace MTEnvironment {
             if (key == null) {
                 throw new Exception("GetUserDataLeaf: Zero Hour not installed");
             }
-            return (string)key.GetValue("UserDataLeafName");
+            using (key) {
+                return (string)key.GetValue("UserDataLeafName");
+            }
         }
 
         /// <summary>
@@ -40,9 +42,13 @@ namespace MTEnvironment {
                 if (key == null) {
                     throw new Exception("Zero Hour not installed");
                 }
-                return (string)key.GetValue("InstallPath");
+                using (key) {
+                    return (string)key.GetValue("InstallPath");
+                }
             }
-            return (string)key.GetValue("zh_folder") + @"\";
+            using (key) {
+                return (string)key.GetValue("zh_folder") + @"\";
+            }
 
         }
 
@@ -55,7 +61,9 @@ namespace MTEnvironment {
                 if (key == null) {
                     throw new Exception("ModToaster 2 is not installed properly please reinstall the application");
                 }
-                return (string)key.GetValue("InstallPath");
+                using (key) {
+                    return (string)key.GetValue("InstallPath");
+                }
             } catch (Exception) {
                 LogMT.Instance.Send("MTEnvironment.GetMTPath - MT25 not installed");
                 return string.Empty;
@@ -70,7 +78,9 @@ namespace MTEnvironment {
                 {
                     throw new Exception("ModToaster 2 is not installed properly please reinstall the application");
                 }
-                return (string) key.GetValue("SharedData");
+                using (key) {
+                    return (string) key.GetValue("SharedData");
+                }
             } catch (Exception)
             {
                 LogMT.Instance.Send("MTEnvironment.GetDataPath - MT25 not installed");
@@ -95,7 +105,8 @@ namespace MTEnvironment {
                 try {
                     System.IO.File.Delete(_settingsFile);
                 } catch (Exception) {
-                    return;
+                    // A file that cannot be replaced is an error for the caller, not a silent skip.
+                    throw;
                 }
             }
             DataContractSerializer serializer = new DataContractSerializer(typeof(FTPSettings));

@@ -67,8 +67,7 @@ namespace RFS
 			{
                 CodeSiteLogger logger = LogMT.Instance;
                 logger.Send("Receving log in result...");
-				// Set before EndInvoke, so IsLoggedIn reads true even if EndInvoke then throws and
-				// the error path runs.
+				// Set before EndInvoke; the error path sets it back when EndInvoke throws.
 				_loggedIn = true;
 				FtpClient.LoginCallback lc = (FtpClient.LoginCallback)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;                            
                 logger.Send("Receving value...");
@@ -82,6 +81,7 @@ namespace RFS
 			}
 			catch (Exception e)
 			{
+                _loggedIn = false;
                 LogErr.Instance.SendException(e);
                 // The file name is not known at this point, so a fixed placeholder is reported.
                 ErrorEventHandler(this, new RFSErrorArgs("Failed to log on to the server", "Unknown file"));
@@ -198,10 +198,10 @@ namespace RFS
 		public override void CopyFromRFS(string remFileName, string targetDirectory, bool resume)
 		{
 			AsyncCallback callback = new AsyncCallback(AsyncCopyFromCB);
-            // Keeps only the part of the remote name after the last backslash; with none,
-            // LastIndexOf gives -1 and the whole name is used. For example "a\b.txt" into "C:\t"
-            // becomes "C:\t\b.txt".
-            _fc.BeginDownload(remFileName, targetDirectory + "\\" + remFileName.Substring(remFileName.LastIndexOf(@"\") + 1), resume, callback);
+            // Keeps only the part of the remote name after the last backslash or slash; with
+            // none, LastIndexOfAny gives -1 and the whole name is used. For example "a\b.txt" or
+            // "a/b.txt" into "C:\t" becomes "C:\t\b.txt".
+            _fc.BeginDownload(remFileName, targetDirectory + "\\" + remFileName.Substring(remFileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1), resume, callback);
 		}
 
 		public override string[] GetFiles()

@@ -174,6 +174,10 @@ namespace RFS
 				}
 				catch(Exception ex)
 				{
+					if(fs!=null)
+					{
+						fs.Close();
+					}
 					LogErr.Instance.SendException("Failed to write data to ",ex);
 					ErrorEventHandler(this,new RFSErrorArgs("Failed to write data to "+_remoteZipFile,_remoteZipFile));
 					return _remoteZipFile;
@@ -219,8 +223,9 @@ namespace RFS
 				CopyFromCallback caller = (CopyFromCallback) ((System.Runtime.Remoting.Messaging.AsyncResult) ar).AsyncDelegate;
 				caller.EndInvoke(ar);
 			}
-			catch
+			catch(Exception ex)
 			{
+				ErrorEventHandler(this,new RFSErrorArgs(ex.Message,_remoteZipFile));
 			}
 		}
 
@@ -231,7 +236,7 @@ namespace RFS
 			ProgressCreationEventHandler(this,new MTEnvironment.ProgressCreationEventArgs(MTEnvironment.ProgressCreationEnum.Check,fileNameOnZip,true));
 
 			// This failure throws instead of raising ErrorEventHandler. When run asynchronously,
-			// the exception ends in AsyncCopyFromRFS.
+			// AsyncCopyFromRFS reports the exception through ErrorEventHandler.
 			if(_remoteZipFile=="")
 			{
 				LogMT.Instance.Send("EXCEPTION","ZIP");
@@ -247,7 +252,7 @@ namespace RFS
 			
 			
 			int bytecount=0;
-			FileStream outFs;
+			FileStream outFs=null;
 			int bufferSize=2048;
 			byte[] buffer=new byte[bufferSize];
 
@@ -389,6 +394,10 @@ namespace RFS
 				LogErr.Instance.SendException("Failed to read "+fileNameOnZip+" from "+_remoteZipFile+" error: ",ex);
 				ErrorEventHandler(this,new RFSErrorArgs("Failed to extract "+fileNameOnZip,fileNameOnZip));
 
+				if(outFs!=null)
+				{
+					outFs.Close();
+				}
 				if(zs!=null)
 				{
 					LogMT.Instance.Send("Close zip stream...","RemoteZipFileSystem");
@@ -438,9 +447,8 @@ namespace RFS
 
 		public override void Init()
 		{
-			// OpenOrCreate does not truncate an existing file, and writing starts at its
-			// beginning.
-			zos = new  ZipOutputStream(System.IO.File.Open(_remoteZipFile,FileMode.OpenOrCreate));
+			// Create truncates an existing file, so no bytes of an older, larger archive stay.
+			zos = new  ZipOutputStream(System.IO.File.Open(_remoteZipFile,FileMode.Create));
 		}
 
 
@@ -550,10 +558,12 @@ namespace RFS
 			{
 				if(entry.Name==filename)
 				{
+					zs.Close();
 					return (entry.Size);
 				}
 			}
             
+			zs.Close();
 			return -1;
 		}
 
