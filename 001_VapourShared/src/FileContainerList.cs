@@ -19,29 +19,29 @@ namespace VapourShared
 
         public void Remove(string name)
         {
-            FileContainer removeFiD = null;
+            FileContainer removeFc = null;
 
-            foreach (FileContainer fd2 in this)
+            foreach (FileContainer fc in this)
             {
-                if (fd2.Name == name)
+                if (fc.Name == name)
                 {
-                    removeFiD = fd2;
+                    removeFc = fc;
                 }
             }
 
-            if (removeFiD != null)
+            if (removeFc != null)
             {
-                base.Remove(removeFiD);
+                base.Remove(removeFc);
             }
         }
 
         public FileContainer Item(string name)
         {
-            foreach (FileContainer fd in this)
+            foreach (FileContainer fc in this)
             {
-                if (fd.Name == name)
+                if (fc.Name == name)
                 {
-                    return fd;
+                    return fc;
                 }
             }
 

@@ -66,17 +66,17 @@ namespace QuaviVex
                     File.Delete(files[j]);
                 }
                 // Delete all files in child directories
-                String[] subdirectorys = Directory.GetDirectories(path);
-                for (int i = 0; i < subdirectorys.Length; i++)
+                String[] subdirectories = Directory.GetDirectories(path);
+                for (int i = 0; i < subdirectories.Length; i++)
                 {
-                    String[] child = Directory.GetFiles(subdirectorys[i]);
+                    String[] child = Directory.GetFiles(subdirectories[i]);
                     for (int j = 0; j < child.Length; j++)
                     {
                         File.SetAttributes(child[j], FileAttributes.Normal);
                         File.Delete(child[j]);
 
                     }
-                    RecursiveDeleteHelper(subdirectorys[i]);
+                    RecursiveDeleteHelper(subdirectories[i]);
                 }
                 // Now delete this dir, we're good.
                 Directory.Delete(path, true);
