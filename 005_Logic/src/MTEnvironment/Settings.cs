@@ -7,8 +7,8 @@ namespace MTEnvironment {
     public class Settings {
         private string _settingsFile;
         private string _currentDirectory;
-        private FTPSettings _FTPSsettings;
-        private string _DataDirectory;
+        private FTPSettings _ftpSettings;
+        private string _dataDirectory;
         private static Settings _settings;
         public static Settings Instance {
             get {
@@ -90,10 +90,10 @@ namespace MTEnvironment {
 
         private Settings()
         {
-            _FTPSsettings = new FTPSettings();
+            _ftpSettings = new FTPSettings();
 
             _currentDirectory = GetMtPath();
-            _DataDirectory = GetDataPath();
+            _dataDirectory = GetDataPath();
         }
         /// <summary>
         /// Save the settings to a file
@@ -111,7 +111,7 @@ namespace MTEnvironment {
             }
             DataContractSerializer serializer = new DataContractSerializer(typeof(FTPSettings));
             using (System.IO.Stream stream = new System.IO.FileStream(_settingsFile, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None)) {
-                serializer.WriteObject(stream, _FTPSsettings);
+                serializer.WriteObject(stream, _ftpSettings);
             }
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace MTEnvironment {
             try {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(FTPSettings));
                 using (System.IO.Stream stream = new System.IO.FileStream(_settingsFile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read)) {
-                    _FTPSsettings = (FTPSettings)serializer.ReadObject(stream);
+                    _ftpSettings = (FTPSettings)serializer.ReadObject(stream);
                 }
             } catch (Exception) {
                 this.SaveSettings(_settingsFile);
@@ -135,25 +135,25 @@ namespace MTEnvironment {
 
         public string RemoteDirectory {
             get {
-                return _FTPSsettings.Server;
+                return _ftpSettings.Server;
             } set {
-                _FTPSsettings.Server  = value;
+                _ftpSettings.Server  = value;
             }
         }
 
         public string FtpPassword {
             get {
-                return _FTPSsettings.Password;
+                return _ftpSettings.Password;
             } set {
-                _FTPSsettings.Password = value;
+                _ftpSettings.Password = value;
             }
         }
 
         public string FtpUserName {
             get {
-                return _FTPSsettings.UserName;
+                return _ftpSettings.UserName;
             } set {
-                _FTPSsettings.UserName = value;
+                _ftpSettings.UserName = value;
             }
         }
 
@@ -165,7 +165,7 @@ namespace MTEnvironment {
 
         public string DataDirectory {
             get {
-                return _DataDirectory;
+                return _dataDirectory;
             }
         }
     }

@@ -133,13 +133,13 @@ namespace Mods
 		/// Adds the mod to this filehandler.
 		/// Throws an exception if a mod with the same name or one of its files already exists.
 		/// </summary>
-		/// <param name="_in"></param>
-		public void notifyAdd(InstalledNode _in)
+		/// <param name="mod"></param>
+		public void notifyAdd(InstalledNode mod)
 		{
 			try
 			{	
-				if(modConflictExist(_in))throw new Exception(_in.Name + " exists");
-				if(filesConflictExist(_in))throw new Exception("One of the files exists");
+				if(modConflictExist(mod))throw new Exception(mod.Name + " exists");
+				if(filesConflictExist(mod))throw new Exception("One of the files exists");
 			}
 			catch(Exception e)
 			{ 
@@ -147,7 +147,7 @@ namespace Mods
 			}
 
 			// If we are here it will be okey to install the mod!
-			_installedModList.Add(_in);
+			_installedModList.Add(mod);
 		}
 
 		/// <summary>

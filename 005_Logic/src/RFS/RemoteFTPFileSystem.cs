@@ -20,18 +20,18 @@ namespace RFS
 		public delegate void FtpCallback(object sender, FtpClientEventArgs args);
 		public delegate void ErrorCallback(object sender, RFSErrorArgs args);
 		private string _url;
-		FtpClient _fc;
+		FtpClient _ftpClient;
 		private bool _loggedIn;
 
         public override bool Terminate
         {
             get
             {
-                return _fc.Terminate;
+                return _ftpClient.Terminate;
             }
             set
             {
-                _fc.Terminate = value;
+                _ftpClient.Terminate = value;
             }
         }
 
@@ -50,11 +50,11 @@ namespace RFS
         public RemoteFtpFileSystem(string url, string userName, string pass, int retries)
 		{
 			_url = url;
-            _fc = new FtpClient(url, userName, pass, retries);
+            _ftpClient = new FtpClient(url, userName, pass, retries);
 			// Handlers are attached before any login or download begins, so no status or error
 			// event from the client is missed.
-			_fc.FtpClientStatus += new FtpClientStatusEvent(FtpClientStatusHandler);
-			_fc.FtpClientError += new FtpClientErrorEvent(FtpClientErrorHandler);
+			_ftpClient.FtpClientStatus += new FtpClientStatusEvent(FtpClientStatusHandler);
+			_ftpClient.FtpClientError += new FtpClientErrorEvent(FtpClientErrorHandler);
 		}
 
 		#region Callback Methods
@@ -187,7 +187,7 @@ namespace RFS
 		public override void Init()
 		{
 			AsyncCallback callback = new AsyncCallback(AsyncLoggedIn);
-			_fc.BeginLogin(callback);
+			_ftpClient.BeginLogin(callback);
 		}
 
 		public override void CopyToRFS(string filePath)
@@ -201,7 +201,7 @@ namespace RFS
             // Keeps only the part of the remote name after the last backslash or slash; with
             // none, LastIndexOfAny gives -1 and the whole name is used. For example "a\b.txt" or
             // "a/b.txt" into "C:\t" becomes "C:\t\b.txt".
-            _fc.BeginDownload(remFileName, targetDirectory + "\\" + remFileName.Substring(remFileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1), resume, callback);
+            _ftpClient.BeginDownload(remFileName, targetDirectory + "\\" + remFileName.Substring(remFileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1), resume, callback);
 		}
 
 		public override string[] GetFiles()

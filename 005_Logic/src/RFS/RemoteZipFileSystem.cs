@@ -480,7 +480,7 @@ namespace RFS
 		/// <summary>
 		/// The third parameter is ignored.
 		/// </summary>
-		public override void CopyFromRFS(string fileNameOnRFS,string targetDirectory, bool NotUsed)
+		public override void CopyFromRFS(string fileNameOnRFS,string targetDirectory, bool resume)
 		{
 			// Create the callback to execute when the asynchronous call completes.
 			AsyncCallback cb = new AsyncCallback(this.AsyncCopyFromRFS);
@@ -528,7 +528,6 @@ namespace RFS
 			if(fileList.Length>0)
 				fileList=fileList.Remove(fileList.Length-1,1);
 			String[] arr=fileList.Split(';');
-			zs.Close();
 			zs.Close();
 			return arr;
 		}
