@@ -70,10 +70,9 @@ namespace Logic
                 stream = response.GetResponseStream();
 
 
-                outStream = new FileStream(gameDir + "\\game.lst", FileMode.Create, FileAccess.Write);
+                outStream = new FileStream(gameDir + "\\" + _gameFileList, FileMode.Create, FileAccess.Write);
                 byte[] byteBuffer = new byte[8192];
                 int size = 0;
-                StringBuilder sb = new StringBuilder();
                 do
                 {
                     // Read the file with the specified byte buffer size.
@@ -104,10 +103,10 @@ namespace Logic
             try
             {
                 string fileName = _mapsControl.GetZipFileName(displayName);
-                ArrayList _installedModFiles = new ArrayList();
+                ArrayList installedMapFiles = new ArrayList();
 
-                _installedModFiles.Add(MapFTPFolder + fileName);
-                _installedMapNode = new Mods.InstalledMapNode(displayName, _installedModFiles);
+                installedMapFiles.Add(MapFTPFolder + fileName);
+                _installedMapNode = new Mods.InstalledMapNode(displayName, installedMapFiles);
                 _taskList.TargetDirectory = MapsDir;
                 _taskList.Resume = resume;
 
@@ -123,10 +122,10 @@ namespace Logic
             try
             {
                 string fileName = _modsControl.GetZipFileName(displayName);
-                ArrayList _installedModFiles = new ArrayList();
+                ArrayList installedModFiles = new ArrayList();
 
-                _installedModFiles.Add(GameFTPFolder + fileName);
-                _installedNode = new Mods.InstalledNode(displayName, _installedModFiles);
+                installedModFiles.Add(GameFTPFolder + fileName);
+                _installedNode = new Mods.InstalledNode(displayName, installedModFiles);
                 _taskList.TargetDirectory = GameDir;
                 _taskList.Resume = resume;
 
@@ -328,7 +327,7 @@ namespace Logic
 
             string dataDir = MTEnvironment.Settings.Instance.DataDirectory;
 
-            doc.DocumentName = dataDir + "\\game.lst";
+            doc.DocumentName = dataDir + "\\" + _gameFileList;
             string[] lines = File.ReadAllLines(doc.DocumentName);
             int next = 0;
             doc.PrintPage += delegate(object sender, PrintPageEventArgs e)
@@ -359,7 +358,7 @@ namespace Logic
 
             // game.lst: one path a line, relative to the game folder; compared as Windows does.
             List<string> keep = new List<string>();
-            foreach (string line in File.ReadAllLines(MTEnvironment.Settings.Instance.DataDirectory + "\\" + _setupGameDir))
+            foreach (string line in File.ReadAllLines(MTEnvironment.Settings.Instance.DataDirectory + "\\" + _gameFileList))
             {
                 keep.Add(line.Trim().Replace('\\', '/').ToLower());
             }
@@ -510,10 +509,8 @@ namespace Logic
             // Files the import replaces; they are deleted only once no conflict stops it.
             ArrayList replacedFiles = new ArrayList();
 
-            foreach (string fileFromCHM in fileArray)
+            foreach (string fileName in fileArray)
             {
-                string fileName = fileFromCHM;
- 
                 // Entries without a dot are skipped and never recorded as mod files.
                 if (fileName.IndexOf(".") != -1)
                 {
@@ -605,10 +602,8 @@ namespace Logic
 
             ArrayList installedMapFiles = new ArrayList();
 
-            foreach (string fileFromCHM in fileArray)
+            foreach (string fileName in fileArray)
             {
-                string fileName = fileFromCHM;
- 
                 if (fileName.IndexOf(".") != -1)
                 {
 
@@ -1149,7 +1144,7 @@ namespace Logic
                         ti._CurrentXferTotal = 0;
                         ti._CurrentFileSize = theCopy._source.Length;
 
-                        MTEnvironment.CopyFileCallback cb = new MTEnvironment.CopyFileCallback(myCBmethod);
+                        MTEnvironment.CopyFileCallback cb = new MTEnvironment.CopyFileCallback(CopyProgress);
                         localProgressArgs._currentFile = theCopy._source.Name;
                         try
                         {
@@ -1196,7 +1191,7 @@ namespace Logic
             /// <param name="totalFileSize"></param>
             /// <param name="totalBytesTransferred"></param>
             /// <returns>Result code: continue or cancel (for resume)</returns>
-            private MTEnvironment.CopyFileCallbackAction myCBmethod(
+            private MTEnvironment.CopyFileCallbackAction CopyProgress(
                 FileInfo source,
                 FileInfo destination,
                 object state,
@@ -1241,12 +1236,12 @@ namespace Logic
             {
                 string retHash;
                 FileStream file = null;
-                MD5CryptoServiceProvider cryptox = null;
+                MD5CryptoServiceProvider md5 = null;
                 try
                 {
                     file = TheFile.OpenRead();
-                    cryptox = new MD5CryptoServiceProvider();
-                    byte[] hashBytes = cryptox.ComputeHash(file);
+                    md5 = new MD5CryptoServiceProvider();
+                    byte[] hashBytes = md5.ComputeHash(file);
                     // The result is a lower-case hex string with no dashes, e.g. "d41d8c...". The
                     // value "0" marks an unreadable file.
                     retHash = BitConverter.ToString(hashBytes).Replace("-",
@@ -1262,9 +1257,9 @@ namespace Logic
                     {
                         file.Close();
                     }
-                    if (cryptox != null)
+                    if (md5 != null)
                     {
-                        cryptox.Clear();
+                        md5.Clear();
                     }
                 }
 

@@ -14,7 +14,7 @@ namespace Logic
 	public abstract class LogicStateBase
     {
         protected readonly string _settingsFile = "modtoaster.cfg";
-        protected readonly string _setupGameDir = "game.lst";
+        protected readonly string _gameFileList = "game.lst";
         // Where CleanGameDir moves the files that game.lst does not name, under the data folder.
         readonly string _relocationDir = "relocated";
         int _retries = 5;
@@ -217,30 +217,30 @@ namespace Logic
 
         public string GetModToasterFileVersion()
         {
-            string _PublishedVersion = "99.99.99.99";
+            string publishedVersion = "99.99.99.99";
 
             if ( ApplicationDeployment.IsNetworkDeployed )
             {
                 ApplicationDeployment ad = ApplicationDeployment.CurrentDeployment;
-                _PublishedVersion = ad.CurrentVersion.ToString();
+                publishedVersion = ad.CurrentVersion.ToString();
             }
             else
             {
                 // need the following to get the actual version attribute 
                 FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo( Assembly.GetEntryAssembly().Location );
-                _PublishedVersion = myFileVersionInfo.ProductVersion.ToString();
+                publishedVersion = myFileVersionInfo.ProductVersion.ToString();
             }
-            LogMT.Instance.Send( "GetModToasterFileVersion().PublishVersion: " + _PublishedVersion );
-            return _PublishedVersion;
+            LogMT.Instance.Send( "GetModToasterFileVersion().PublishVersion: " + publishedVersion );
+            return publishedVersion;
         }
 
         public string GetModToasterAppVersion()
         {
-            string _AppVersion;
+            string appVersion;
             System.Version myVersion = Assembly.GetEntryAssembly().GetName().Version;
-            _AppVersion = myVersion.Major + "." + myVersion.Minor;
-            LogMT.Instance.Send( "GetModToasterAppVersion().AppVersion: " + _AppVersion );
-            return _AppVersion;
+            appVersion = myVersion.Major + "." + myVersion.Minor;
+            LogMT.Instance.Send( "GetModToasterAppVersion().AppVersion: " + appVersion );
+            return appVersion;
         }
 
         public void SelectMod(string modName)
@@ -417,7 +417,7 @@ namespace Logic
             _taskList.TaskList.Clear();
 
             _taskList.TaskList.Add( GameFTPFolder + IndexFileName );
-            _taskList.TaskList.Add(GameFTPFolder + _setupGameDir);
+            _taskList.TaskList.Add(GameFTPFolder + _gameFileList);
             _taskList.TaskList.Add(GameFTPFolder + IndexMapName);
             _taskList.TargetDirectory = Settings.Instance.DataDirectory;
             _taskList.ProgressType = ProgressTypeEnum.CheckForUpdates;
@@ -642,7 +642,7 @@ namespace Logic
 
         public void ViewCCZHFilesList()
         {
-            string path = Settings.Instance.CurrentDirectory + "\\" + _setupGameDir;
+            string path = Settings.Instance.CurrentDirectory + "\\" + _gameFileList;
             if (File.Exists(path))
             {
                 File.Copy(path, path.Replace(".lst", ".txt"), true);
